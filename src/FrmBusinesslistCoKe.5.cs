@@ -1,0 +1,41 @@
+using System;
+using System.Windows.Forms;
+using WebView2.DevTools.Dom;
+using Z.ExtensionMethods;
+
+namespace Obsalin
+{
+	public partial class FrmBusinesslistCoKe : FrmWithCallBack
+	{
+		private async void FrmBusinesslist_Load(object sender, EventArgs e)
+		{
+			int num = 0;
+			try
+			{
+				num = 1;
+				Session.Category = Category.Text;
+				num = 2;
+				string categoryId = GetCategoryId(Session.Category);
+				num = 3;
+				string url = UrlUtama + Module1.SERT("ᒦ", 653005961) + categoryId;
+				num = 4;
+				if (Browser != null)
+				{
+					Browser.WebView.Stop();
+					var nawaitResult = await Browser.NavigateAndWaitAsync(url, 30000);
+				}
+			}
+			catch (Exception ex)
+			{
+				Exception ex2 = ex;
+				Exception ex3 = ex2;
+				AddLog(string.Format(Module1.SERT("", 1490716544), num, ex3.Message), Module1.SERT("", 1663826398), true);
+			}
+		}
+
+		private async void ReloadDataList()
+		{
+			await SetDataList(true);
+		}
+	}
+}
