@@ -49,6 +49,18 @@ namespace Obsalin
 
 		private DateTime _lastUpdate;
 
+		private int _id;
+
+		private int _dataList;
+
+		private string _config;
+
+		private bool _isBlock;
+
+		private object _additionalData;
+
+		private string _openingUrl;
+
 		public string Code
 		{
 			get { return _code; }
@@ -181,6 +193,42 @@ namespace Obsalin
 			set { _lastUpdate = value; }
 		}
 
+		public int Id
+		{
+			get { return _id; }
+			set { _id = value; }
+		}
+
+		public int DataList
+		{
+			get { return _dataList; }
+			set { _dataList = value; }
+		}
+
+		public string Config
+		{
+			get { return _config; }
+			set { _config = value; }
+		}
+
+		public bool IsBlock
+		{
+			get { return _isBlock; }
+			set { _isBlock = value; }
+		}
+
+		public object AdditionalData
+		{
+			get { return _additionalData; }
+			set { _additionalData = value; }
+		}
+
+		public string OpeningUrl
+		{
+			get { return _openingUrl; }
+			set { _openingUrl = value; }
+		}
+
 		/// <summary>
 		/// Code, Name and Cfg are stored as passed; every other field gets a fixed starting value,
 		/// such as a limit of 10 and zero counts.
@@ -225,6 +273,14 @@ namespace Obsalin
 			Results = results;
 			Logs = logs;
 			LastUpdate = DateTime.UtcNow;
+		}
+
+		/// <summary>
+		/// The URL a run opens: the browser's opening URL, stored at start.
+		/// </summary>
+		public string GetOpeningUrl()
+		{
+			return OpeningUrl;
 		}
 	}
 }

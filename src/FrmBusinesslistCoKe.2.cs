@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using WebView2.DevTools.Dom;
-using Z.ExtensionMethods;
 
 namespace Obsalin
 {
@@ -118,7 +117,7 @@ namespace Obsalin
 
         public async Task<List<HtmlElement>> GetList()
         {
-            var Elements = await WebCore.QuerySelectorAll("[data-cy=\"listing-title-link\"]");
+            var Elements = await Driver.QuerySelectorAll("[data-cy=\"listing-title-link\"]");
 
             return Elements;
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using Obsalin.Libs;
 using Sunny.UI;
 
 namespace Obsalin
@@ -42,7 +41,7 @@ namespace Obsalin
                                 Owner.Result.Datas = Owner.Session.Results;
                                 Owner.Result.AdaPerubahan = true;
                                 int count = Owner.Result.Datas.Count;
-                                ((dynamic)Owner.FrmMenu).BeginInvoke(Owner.Account, count.ToString());
+                                ((dynamic)Owner.FrmMenu).ReCount(Owner.Account, count.ToString());
                                 Owner.timerSaveSetting.Enabled = true;
                                 initAwaiter = Owner.Browser.InitDriver("").GetAwaiter();
                             }
@@ -224,66 +223,6 @@ namespace Obsalin
             }
         }
 
-        private sealed partial class ScrapeLauncher
-        {
-            public int Step;
-
-            public FrmBusinesslistCoKe Host;
-
-            public ScrapeLauncher()
-            {
-            }
-
-            [AsyncStateMachine(typeof(ScrapeStateMachine))]
-            [DebuggerStepThrough]
-            internal void StartScrape2()
-            {
-                ScrapeStateMachine stateMachine = new ScrapeStateMachine();
-                stateMachine.Builder = AsyncVoidMethodBuilder.Create();
-                stateMachine.Owner = this;
-                stateMachine.State = -1;
-                stateMachine.Builder.Start(ref stateMachine);
-            }
-
-            internal sealed partial class ScrapeStateMachine : IAsyncStateMachine
-            {
-                public int State;
-
-                public AsyncVoidMethodBuilder Builder;
-
-                public ScrapeLauncher Owner;
-
-                private WebView2.DevTools.Dom.HtmlElement CachedElement;
-
-                private WebView2.DevTools.Dom.HtmlElement ParentElement;
-
-                private WebView2.DevTools.Dom.HtmlElement ContainerElement;
-
-                private AppSession Session2;
-
-                private string PendingText;
-
-                private WebView2.DevTools.Dom.HtmlElement TargetElement;
-
-                private string PendingValue;
-
-                private TaskAwaiter<WebView2.DevTools.Dom.HtmlElement> ElementAwaiter;
-
-                private TaskAwaiter<string> TextAwaiter;
-
-                private TaskAwaiter VoidAwaiter;
-
-                public ScrapeStateMachine()
-                {
-                }
-
-                [DebuggerHidden]
-                void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
-                {
-                }
-            }
-        }
-
         private sealed class PluginSettingMatcher
         {
             public string Kode;
@@ -382,40 +321,6 @@ namespace Obsalin
             }
         }
 
-        private sealed partial class NodeCheckStateMachine : IAsyncStateMachine
-        {
-            public int State;
-
-            public AsyncVoidMethodBuilder Builder;
-
-            public object sender;
-
-            public EventArgs e;
-
-            public FrmBusinesslistCoKe Owner;
-
-            private string PendingKey;
-
-            private RsApi<List> FirstResponse;
-
-            private RsApi<List> SecondResponse;
-
-            private TreeNode CurrentNode;
-
-            private List<string> CheckedNames;
-
-            private TaskAwaiter<RsApi<List>> ResponseAwaiter;
-
-            public NodeCheckStateMachine()
-            {
-            }
-
-            [DebuggerHidden]
-            void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
-            {
-            }
-        }
-
         private sealed class SettingsSaveStateMachine : IAsyncStateMachine
         {
             public int State;
@@ -501,25 +406,6 @@ namespace Obsalin
 
             [DebuggerHidden]
             void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
-            {
-            }
-        }
-
-        private sealed partial class PendingEventStateMachine : IAsyncStateMachine
-        {
-            public int State;
-
-            public AsyncVoidMethodBuilder Builder;
-
-            public object sender;
-
-            public EventArgs e;
-
-            public FrmBusinesslistCoKe Form;
-
-            private TaskAwaiter Awaiter;
-
-            public PendingEventStateMachine()
             {
             }
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using WebView2.DevTools.Dom;
-using Z.ExtensionMethods;
 
 namespace Obsalin
 {

@@ -1,14 +1,6 @@
 using Mapster;
-using Obsalin.Shared.MyControls;
 using Obsalin.Shared.MyExtensions;
-using Obsalin.Shared.MyPlugins;
-using Obsalin.Shared.ObsalinCore;
-using Obsalin.Shared.ObsalinEnums;
-using Obsalin.Shared.ObsalinExtensions;
 using Obsalin.Shared.ObsalinModels;
-using Obsalin.Shared.ObsalinPlugins;
-using Serenity;
-using Serenity.Services;
 using Sunny.UI;
 using System;
 using System.Linq;
@@ -16,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using WebView2.DevTools.Dom;
-using Z.ExtensionMethods;
 using Newtonsoft.Json;
 
 namespace Obsalin
@@ -32,11 +23,11 @@ namespace Obsalin
             {
                 //;;;一.初始化
                 var progress = new ProgressTracker();
-                progress.Owner = this;
+                progress.Owner2 = this;
                 step = 1;
                 int index = 0;
                 progress.Total = Session.Targets.Count;
-                Invoke(new Action(progress.ReportProgress));
+                Invoke(new Action(progress.UpdateProgress));
 
                 step = 2;
                 var targets = Session.Targets.ToList();
@@ -48,7 +39,7 @@ namespace Obsalin
 
                     step = 3;
                     Lead lead = target.Adapt<Lead>();
-                    context.LeadData = lead;
+                    context.Target = lead;
                     index = index + 1;
                     _link = lead.Url;
 
@@ -65,7 +56,7 @@ namespace Obsalin
                     if (nf != null)
                     {
                         AddLog(string.Format("{0} > {1} > {2}", step, lead.Url, BaseConfig<FormTextConfig>.Current.DetailDataNotFound), Module1.SERT("蒣蒕蒆蒚", 1354532084), true);
-                        Session.Targets.RemoveAll(context.IsTargetDone);
+                        Session.Targets.RemoveAll(context.MatchesTargetIdFirst);
                     }
                     else
                     {
@@ -81,7 +72,7 @@ namespace Obsalin
                         if (string.IsNullOrEmpty(text2))
                         {
                             AddLog(string.Format("{0} > {1} > {2}", step, lead.Url, BaseConfig<FormTextConfig>.Current.LinkToUserNotFound), Module1.SERT("彾彉彉彔彉", 871980859), true);
-                            Session.Targets.RemoveAll(context.IsTargetDoneByPhone);
+                            Session.Targets.RemoveAll(context.MatchesTargetIdSecond);
                         }
                         else
                         {
@@ -89,7 +80,7 @@ namespace Obsalin
 
                             //Address
                             {
-                                HtmlElement ShopTitle = await Driver.FindElementSafe($"//h1//span[@itemprop='name']", true);
+                                WebView2.DevTools.Dom.HtmlElement ShopTitle = await Driver.FindElementSafe($"//h1//span[@itemprop='name']", true);
                                 if (ShopTitle != null)
                                 {
                                     //注入JavaScript代码调用
@@ -126,11 +117,11 @@ namespace Obsalin
                             step = 11;
                             lead.ExtId = StringHelper.GetBetween(text2, "", Module1.SERT("枚", 520054709));
 
-                            var duplicate = Result.Datas.Where(context.IsDuplicate).FirstOrDefault();
+                            var duplicate = Result.Datas.Where(context.MatchesLeadExtId).FirstOrDefault();
                             if (duplicate != null)
                             {
                                 AddLog(string.Format("{0} > {1} > {2}", step, lead.Url, BaseConfig<FormTextConfig>.Current.DuplicateData), Module1.SERT("嶮嶉嶁嶈", 6249959), true);
-                                Session.Targets.RemoveAll(context.IsTargetExpired);
+                                Session.Targets.RemoveAll(context.MatchesTargetIdThird);
                             }
                             else
                             {
@@ -343,7 +334,7 @@ namespace Obsalin
                                 }
 
                                 step = 19;
-                                Session.Targets.RemoveAll(context.IsTargetComplete);
+                                Session.Targets.RemoveAll(context.MatchesTargetIdFourth);
                                 Result.AddData(lead);
 
                                 Session.LastUpdate = DateTime.Now;

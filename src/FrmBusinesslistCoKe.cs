@@ -1,7 +1,6 @@
 using AngleSharp.Dom;
 using Mapster;
 using Microsoft.CSharp.RuntimeBinder;
-using Microsoft.Web.WebView2.DevToolsProtocolExtension;
 using Newtonsoft.Json;
 using Sunny.UI;
 using System;
@@ -14,7 +13,6 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using WebView2.DevTools.Dom;
-using Z.Data;
 using Selector = System.String;
 
 namespace Obsalin
@@ -259,6 +257,7 @@ namespace Obsalin
 
         private void IsLoadImages_CheckedChanged(object sender, EventArgs e)
         {
+            Session.IsLoadImage = IsLoadImages.Checked;
             if (Browser != null)
                 Browser.Cfg.IsAllowImages = IsLoadImages.Checked;
         }
@@ -421,7 +420,7 @@ namespace Obsalin
                 var listNumber = $@"{(start == 0 ? "" : $"Page {start:N0} - {end:N0}")}";
                 var sessionName = $"{busiesCategory} - {listNumber}".TrimEx();
 
-                var newSession = new AppSession
+                var newSession = new Obsalin.Shared.ObsalinModels.AppSession
                 {
                     Id = 0,
                     Name = sessionName,
@@ -457,7 +456,7 @@ namespace Obsalin
                 newSession.Base64Url = newSession.ToBase64Url();
                 using var cl = new DataContext("localDB");
                 var sql = $@"select Id, Name from {nameof(AppSession)} where Account = @0 and Tool = @1 order by CreatedTime desc";
-                var sesName = cl.FetchFirst<AppSession>(sql, Account.Code, ToolCode);
+                var sesName = cl.FetchFirst<Obsalin.Shared.ObsalinModels.AppSession>(sql, Account.Code, ToolCode);
                 if (sesName != null && sesName.Name == sessionName)
                 {
                     newSession.Id = sesName.Id;
@@ -471,7 +470,7 @@ namespace Obsalin
                 }
 
                 var i = 0;
-                foreach (DataRow row in Result.TableResult.Rows)
+                foreach (DataRow row in (Result.TableResult.DataSource as DataTable).Rows)
                 {
                     i++;
                     Log_.Write($"*** [SAVE_SESSION] Processing row {i} of {rowCount}", false, true);
@@ -547,7 +546,7 @@ namespace Obsalin
                     await cl.UpdateAsync(newSession);
                 } else
                 {
-                    await cl.InsertAsync(newSession);
+                    await cl.InsertAsync(nameof(AppSessionHistory), "Id", true, newSession);
                 }
             }
             catch (Exception e)
