@@ -30,6 +30,7 @@ namespace Obsalin
             Table = table;
             foreach (DataColumn column in table.Columns)
                 Grid.Columns.Add(new DataGridViewTextBoxColumn { Name = column.ColumnName, DataPropertyName = column.ColumnName, HeaderText = column.ColumnName });
+            Grid.BindingContext = new BindingContext();
             Grid.DataSource = table;
             Controls.Add(Grid);
         }
