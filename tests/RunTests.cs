@@ -41,21 +41,22 @@ namespace Tests
         });
 
         [Fact]
-        public void A_company_page_missing_from_the_site_takes_the_cannot_be_reached_branch() => Ui.Run(async () =>
+        public void Continue_runs_the_detail_pass_over_the_saved_targets_and_a_missing_page_takes_the_cannot_be_reached_branch() => Ui.Run(async () =>
         {
             var tool = await Ui.StartTool();
             var session = tool.Get<AppSession>("Session");
             session.Cfg.IntervalDetailMin = session.Cfg.IntervalDetailMax = 0;
-            session.IsProcessing = true;
             session.Targets.Add(new LeadTarget { Id = 1, ExtId = "1004", Name = "Nakuru Dental Clinic", Url = Site + "company/1004/nakuru-dental-clinic" });
             Ui.Answer(dialog => dialog.Close());
 
-            await tool.GetDetail();
+            tool.Call("BtnContinue_Click", null, EventArgs.Empty);
 
+            await Ui.Until(() => Logged(tool, m => m == "Business list completed!"), "the end of the detail pass");
             Assert.True(Logged(tool, m => m == $"5 > {Site}company/1004/nakuru-dental-clinic > Detail data not found"));
             Assert.Empty(session.Targets);
-            Assert.True(Logged(tool, m => m == "Business list completed!"));
             Assert.False(session.IsProcessing);
+            Assert.False(tool.Get<Button>("BtnContinue").Visible);
+            await Ui.Until(() => !Application.OpenForms.Cast<Form>().Any(f => f.Modal), "the success dialog answered");
         });
 
         [Fact]

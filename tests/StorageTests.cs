@@ -1,0 +1,94 @@
+using Obsalin;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Tests
+{
+    public class StorageTests
+    {
+        static int Count(string table)
+        {
+            using var db = new DataContext("localDB");
+            return db.ExecuteScalar<int>($"select count(*) from {table}");
+        }
+
+        static async Task<AxScrape> WithResults(FrmBusinesslistCoKe tool)
+        {
+            var result = tool.Get<AxScrape>("Result");
+            result.AddData(new Lead { Name = "Nairobi Fresh Farms", Phone = "202223344", Url = "https://www.businesslist.co.ke/company/1001/nairobi-fresh-farms" });
+            result.AddData(new Lead { Name = "Kisumu Builders", Phone = "572021188", Url = "https://www.businesslist.co.ke/company/1003/kisumu-builders" });
+            return result;
+        }
+
+        static void AnswerAddList(string name) => Ui.Answer(dialog =>
+        {
+            dialog.Find<TextBox>("ListName").Text = name;
+            dialog.Find<Button>(name == "" ? "BtnCancel" : "BtnOk").PerformClick();
+        });
+
+        [Fact]
+        public void Adding_a_list_stores_it_and_selects_it_for_the_session_and_an_empty_name_stores_none() => Ui.Run(async () =>
+        {
+            var tool = await Ui.StartTool();
+            var tree = tool.Get<TreeView>("SaveToList");
+
+            AnswerAddList("Nairobi hotels");
+            tool.Get<Button>("BtnAddList").PerformClick();
+            await Ui.Until(() => tree.SelectedNode?.Text == "Nairobi hotels", "the new list selected");
+
+            using (var db = new DataContext("localDB"))
+            {
+                var list = db.Fetch<AppList>("select * from AppList").Single();
+                Assert.Equal(("demo", "Nairobi hotels", "Data", "FrmBusinesslistCoKe"), (list.Account, list.Description, list.Type, list.Tool));
+                Assert.Equal(list.Id, tool.Get<AppSession>("Session").DataList);
+            }
+
+            AnswerAddList("");
+            tool.Get<Button>("BtnAddList").PerformClick();
+            await Task.Delay(1000);
+            Assert.Equal(1, Count("AppList"));
+            Assert.Equal(new[] { "Nairobi hotels" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
+        });
+
+        [Fact]
+        public void Saving_the_session_stores_its_run_and_a_detail_row_per_lead_and_saving_again_updates_it() => Ui.Run(async () =>
+        {
+            var tool = await Ui.StartTool();
+            await WithResults(tool);
+
+            tool.SaveSession();
+            await Ui.Until(() => Count("AppSessionHistory") == 1, "the first save");
+            Assert.Equal((1, 2), (Count("AppSession"), Count("AppSessionDetail")));
+
+            tool.SaveSession();
+            await Ui.Until(() => Count("AppSessionHistory") == 2, "the second save");
+            Assert.Equal((1, 2), (Count("AppSession"), Count("AppSessionDetail")));
+            using var db = new DataContext("localDB");
+            Assert.Equal(new[] { "Nairobi Fresh Farms", "Kisumu Builders" }, db.Fetch<string>("select ProfileName from AppSessionDetail order by Idx"));
+            Assert.Equal("- Page 1 - 2", db.ExecuteScalar<string>("select Name from AppSession"));
+        });
+
+        [Fact]
+        public void The_save_timer_stores_the_first_lead_and_the_refused_organization_insert_ends_the_pass() => Ui.Run(async () =>
+        {
+            var tool = await Ui.StartTool();
+            await WithResults(tool);
+            tool.Get<AppSession>("Session").DataList = 7;
+
+            var timer = tool.Get<System.Timers.Timer>("timerSaveToDb");
+            timer.Enabled = true;
+            await Ui.Until(() => Count("IndividualSelect") > 0, "the first lead's rows", 10);
+            timer.Enabled = false;
+
+            using var db = new DataContext("localDB");
+            var lead = db.Fetch<BusinesslistCoKe>("select * from BusinesslistCoKe").First();
+            Assert.Equal(("Nairobi Fresh Farms", "202223344", "BusinesslistCoKe"), (lead.ProfileName, lead.CompanyPhone, lead.Type));
+            Assert.Equal(lead._idx, db.ExecuteScalar<int>("select IndividualId from IndividualSelect where ListId = 7 and TblName = 'FrmBusinesslistCoKe'"));
+            Assert.Equal(0, db.ExecuteScalar<int>("select count(*) from BusinesslistCoKe where ProfileName = 'Kisumu Builders'"));
+            Assert.Equal(0, Count("Organizations"));
+        });
+    }
+}
