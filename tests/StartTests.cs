@@ -22,5 +22,31 @@ namespace Tests
             Assert.True(tool.Get<Button>("BtnAddList").Visible);
             Assert.Equal(new[] { "Process", "Results", "Logs" }, tool.Get<TabControl>("Tab1").TabPages.Cast<TabPage>().Select(p => p.Text));
         });
+
+        [Fact]
+        public void The_list_owner_buttons_are_hidden_for_an_account_that_owns_no_lists() => Ui.Run(async () =>
+        {
+            var tool = new FrmBusinesslistCoKe(new Account { Code = "guest", Id = 2, Role = "User" }, new FrmMenu());
+            tool.Show();
+            await Ui.Until(() => tool.Get<Button>("BtnProses").Enabled, "the tool to be ready");
+
+            Assert.False(tool.Get<Button>("BtnAddList").Visible);
+            Assert.False(tool.Get<Button>("BtnRefreshList").Visible);
+        });
+
+        [Fact]
+        public void The_host_counts_results_in_the_title_and_stops_the_tool() => Ui.Run(async () =>
+        {
+            var tool = await Ui.StartTool();
+            var view = tool.Get<AxBrowser>("Browser").WebView;
+
+            ((dynamic)tool.FrmMenu).ReCount(tool.Account, "3");
+            tool.Stop();
+
+            Assert.Equal("Business list - demo (3)", tool.Text);
+            Assert.False(tool.Get<AppSession>("Session").IsProcessing);
+            Assert.True(view.IsDisposed);
+            Assert.Empty(tool.Get<SplitContainer>("MainContainer").Panel1.Controls);
+        });
     }
 }
