@@ -74,7 +74,7 @@ namespace Obsalin
     {
         public AxLog() : base(new DataTable(nameof(Log)) { Columns = { { "Time", typeof(DateTime) }, "Tool", "Category", "Message" } })
         {
-            Grid.Columns["Message"].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+            Grid.Columns["Message"].Width = 600;
         }
 
         public DataTable DsLog => Table;
