@@ -16,16 +16,16 @@ namespace Obsalin
     {
         private static readonly HashSet<string> Created = new HashSet<string>();
 
-        public DataContext(string name) : base(ConnectionString(name), NPoco.DatabaseType.SQLite, SqliteFactory.Instance)
+        public DataContext(string name) : base(LocalConnectionString(name), NPoco.DatabaseType.SQLite, SqliteFactory.Instance)
         {
             lock (Created)
             {
-                if (Created.Add(ConnectionString(name)))
+                if (Created.Add(ConnectionString))
                     Execute(File.ReadAllText("schema.sql".GetFullPathOf()));
             }
         }
 
-        private static string ConnectionString(string name)
+        private static string LocalConnectionString(string name)
         {
             Directory.CreateDirectory(App.PathData);
             return ConfigurationManager.ConnectionStrings[name].ConnectionString.Replace("|DataDirectory|", App.PathData);

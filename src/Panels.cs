@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -129,9 +130,9 @@ namespace Obsalin
             "LinkedIn URL", "YouTube URL", "Twitter URL", "Brand", "Profile Link:Url"
         };
 
-        private static readonly Dictionary<string, string> Fields = Named.Select(n => n.Split(':'))
+        private static readonly Dictionary<string, PropertyInfo> Fields = Named.Select(n => n.Split(':'))
             .Concat(typeof(Lead).GetProperties().Select(p => new[] { p.Name, p.Name }).Where(p => !Named.Any(n => n.EndsWith(":" + p[0]))))
-            .ToDictionary(n => n[0], n => n.Length > 1 ? n[1] : null);
+            .ToDictionary(n => n[0], n => n.Length > 1 ? typeof(Lead).GetProperty(n[1]) : null);
 
         public AxScrape() : base(CreateTable())
         {
@@ -194,7 +195,7 @@ namespace Obsalin
             var row = Table.NewRow();
             row["RowIdx"] = Table.Rows.Count + 1;
             foreach (var field in Fields.Where(f => f.Value != null))
-                row[field.Key] = typeof(Lead).GetProperty(field.Value).GetValue(lead)?.ToString();
+                row[field.Key] = field.Value.GetValue(lead)?.ToString();
             Table.Rows.Add(row);
         }
     }
