@@ -76,7 +76,12 @@ namespace Obsalin
             combo.Tag = combo.SelectedValue;
         }
 
-        public static void ClearNodes(this TreeView tree) => tree.Nodes.Clear();
+        /// <summary>Empties the tree with no node selected, so that the nodes added next select none by themselves.</summary>
+        public static void ClearNodes(this TreeView tree)
+        {
+            tree.SelectedNode = null;
+            tree.Nodes.Clear();
+        }
 
         public static void CreateControl(this TreeView tree, ref TreeNode node, string text, string value)
         {

@@ -54,6 +54,33 @@ namespace Tests
         });
 
         [Fact]
+        public void The_picked_list_survives_a_refresh_and_an_other_options_OK() => Ui.Run(async () =>
+        {
+            using (var db = new DataContext("localDB"))
+                foreach (var name in new[] { "Zeta", "Alpha" })
+                    await db.InsertAsync(new AppList { Account = "demo", Description = name, Tool = "FrmBusinesslistCoKe", Type = "Data" });
+            var tool = await Ui.StartTool();
+            var tree = tool.Get<TreeView>("SaveToList");
+            var session = tool.Get<AppSession>("Session");
+            tree.SelectedNode = tree.Nodes[0];
+            var picked = session.DataList;
+            Assert.Equal("Alpha", tree.SelectedNode.Text);
+
+            async Task AssertKept()
+            {
+                await Ui.Until(() => tree.Nodes.Count == 2, "the reloaded lists");
+                await Task.Delay(500);
+                Assert.Equal((picked, picked.ToString()), (session.DataList, tree.SelectedNode?.Name));
+            }
+
+            tool.Get<Button>("BtnRefreshList").PerformClick();
+            await AssertKept();
+            Ui.Answer(dialog => dialog.Find<Button>("BtnOk").PerformClick());
+            tool.Get<Button>("BtnOtherOptions").PerformClick();
+            await AssertKept();
+        });
+
+        [Fact]
         public void Saving_the_session_stores_its_run_and_a_detail_row_per_lead_and_saving_again_updates_it() => Ui.Run(async () =>
         {
             var tool = await Ui.StartTool();
