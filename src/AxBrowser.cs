@@ -46,13 +46,14 @@ namespace Obsalin
 
         public event EventHandler<ObsalinEventArgs> ResponseFiltered;
 
-        /// <summary>Prepares the view (images follow Cfg.IsAllowImages), raises BrowserInitiated, opens Cfg.OpeningUrl.</summary>
+        /// <summary>Prepares the view (images follow Cfg.IsAllowImages), raises BrowserInitiated, opens Cfg.OpeningUrl
+        /// and leaves the view with its driver (DriverInitiated).</summary>
         public async Task<bool> InitBrowser()
         {
             WebView.CoreWebView2.AddWebResourceRequestedFilter("*", CoreWebView2WebResourceContext.Image);
             BrowserInitiated?.Invoke();
             await NavigateAndWaitAsync(Cfg.OpeningUrl, 30000);
-            return true;
+            return await InitDriver("");
         }
 
         public async Task<bool> InitDriver(string arguments)

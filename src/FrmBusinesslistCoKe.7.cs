@@ -21,7 +21,6 @@ namespace Obsalin
 			SetupBrowser();
 			Session.OpeningUrl = Browser.Cfg.OpeningUrl;
 			await Browser.InitBrowser();
-			await Browser.InitDriver("");
 			FrmBusinesslist_Load(this, EventArgs.Empty);
 			timerSaveSetting.SynchronizingObject = this;
 			timerSaveToDb.SynchronizingObject = this;

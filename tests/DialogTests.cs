@@ -43,7 +43,7 @@ namespace Tests
         });
 
         [Fact]
-        public void Settings_OK_changes_the_session_and_a_new_filter_makes_the_rebuilt_browser_refuse_its_URLs_and_cancel_changes_nothing() => Ui.Run(async () =>
+        public void Settings_OK_changes_the_session_and_a_new_filter_makes_the_rebuilt_browser_refuse_its_URLs_and_run_and_cancel_changes_nothing() => Ui.Run(async () =>
         {
             var tool = await Ui.StartTool();
             var session = tool.Get<AppSession>("Session");
@@ -72,6 +72,13 @@ namespace Tests
             Assert.False(await browser.NavigateAndWaitAsync(company, 5000));
             Assert.Contains("blocked", browser.WebView.Document.Body.TextContent);
             Assert.True(await browser.NavigateAndWaitAsync("https://www.businesslist.co.ke/", 5000));
+
+            tool.Get<TextBox>("LimitResults").Text = "2";
+            var start = tool.Get<Button>("BtnProses");
+            start.PerformClick();
+            await Ui.Until(() => tool.Get<AxLog>("Log").Datas.Any(l => l.Message.EndsWith("targets in the list")), "the list pass");
+            start.PerformClick();
+            Assert.Equal(2, session.Targets.Count);
         });
     }
 }
