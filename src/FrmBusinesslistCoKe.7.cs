@@ -17,6 +17,7 @@ namespace Obsalin
 			TabResult.Controls.Add(Result);
 			TranslateForm();
 			await SetDataList();
+			await SetTabOptions();
 			IsLastSessionNotCompleted = Session.Targets.Count > 0;
 			SetupBrowser();
 			Session.OpeningUrl = Browser.Cfg.OpeningUrl;

@@ -1,4 +1,6 @@
+using Newtonsoft.Json;
 using Obsalin;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -21,6 +23,25 @@ namespace Tests
             Assert.Equal(new[] { "Hotels Nairobi" }, tool.Get<TreeView>("SaveToList").Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.True(tool.Get<Button>("BtnAddList").Visible);
             Assert.Equal(new[] { "Process", "Results", "Logs" }, tool.Get<TabControl>("Tab1").TabPages.Cast<TabPage>().Select(p => p.Text));
+        });
+
+        [Fact]
+        public void A_start_shows_the_saved_sessions_options_and_a_run_takes_its_limit() => Ui.Run(async () =>
+        {
+            var saved = new AppSession("FrmBusinesslistCoKe", "FrmBusinesslistCoKe", new AppSettings()) { Category = "Hotels", TargetLimit = 2, IsDebug = true };
+            Directory.CreateDirectory(App.PathSessions);
+            File.WriteAllText(Path.Combine(App.PathSessions, "demo_FrmBusinesslistCoKe.json"), JsonConvert.SerializeObject(saved));
+
+            var tool = await Ui.StartTool();
+            var session = tool.Get<AppSession>("Session");
+            Assert.Equal(("Hotels", "2", true), (tool.Get<ComboBox>("Category").Text, tool.Get<TextBox>("LimitResults").Text, tool.Get<CheckBox>("IsDebug").Checked));
+            Assert.Equal(("Hotels", 2, true), (session.Category, session.TargetLimit, tool.Get<AxBrowser>("Browser").Cfg.IsDebug));
+
+            var start = tool.Get<Button>("BtnProses");
+            start.PerformClick();
+            await Ui.Until(() => tool.Get<AxLog>("Log").Datas.Any(l => l.Message.EndsWith("targets in the list")), "the list pass");
+            start.PerformClick();
+            Assert.Equal(2, session.Targets.Count);
         });
 
         [Fact]
