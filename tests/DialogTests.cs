@@ -74,10 +74,7 @@ namespace Tests
             Assert.True(await browser.NavigateAndWaitAsync("https://www.businesslist.co.ke/", 5000));
 
             tool.Get<TextBox>("LimitResults").Text = "2";
-            var start = tool.Get<Button>("BtnProses");
-            start.PerformClick();
-            await Ui.Until(() => tool.Get<AxLog>("Log").Datas.Any(l => l.Message.EndsWith("targets in the list")), "the list pass");
-            start.PerformClick();
+            await Ui.RunListPass(tool);
             Assert.Equal(2, session.Targets.Count);
         });
     }

@@ -16,9 +16,6 @@ namespace Tests
     {
         const string Site = "https://www.businesslist.co.ke/";
 
-        static bool Logged(FrmBusinesslistCoKe tool, Func<string, bool> message)
-            => tool.Get<AxLog>("Log").Datas.Any(l => message(l.Message));
-
         [Fact]
         public void Start_collects_the_category_links_then_the_detail_pass_ends_in_its_script_error_and_Stop_ends_the_run() => Ui.Run(async () =>
         {
@@ -27,7 +24,7 @@ namespace Tests
             var start = tool.Get<Button>("BtnProses");
             start.PerformClick();
 
-            await Ui.Until(() => Logged(tool, m => m.StartsWith("6 > ")), "the detail pass's script error");
+            await Ui.Until(() => Ui.Logged(tool, m => m.StartsWith("6 > ")), "the detail pass's script error");
             var session = tool.Get<AppSession>("Session");
             Assert.Equal(new[] { "1001/nairobi-fresh-farms", "1002/mombasa-auto-parts", "1003/kisumu-builders" },
                 session.Targets.Select(t => t.ExtId.Replace(Site + "company/", "")));
@@ -37,7 +34,7 @@ namespace Tests
             Assert.False(session.IsProcessing);
             Assert.Equal("Start", start.Text);
             Assert.True(tool.Get<ComboBox>("Category").Enabled);
-            Assert.True(Logged(tool, m => m == "Stopped by user"));
+            Assert.True(Ui.Logged(tool, m => m == "Stopped by user"));
         });
 
         [Fact]
@@ -51,8 +48,8 @@ namespace Tests
 
             tool.Call("BtnContinue_Click", null, EventArgs.Empty);
 
-            await Ui.Until(() => Logged(tool, m => m == "Business list completed!"), "the end of the detail pass");
-            Assert.True(Logged(tool, m => m == $"5 > {Site}company/1004/nakuru-dental-clinic > Detail data not found"));
+            await Ui.Until(() => Ui.Logged(tool, m => m == "Business list completed!"), "the end of the detail pass");
+            Assert.True(Ui.Logged(tool, m => m == $"5 > {Site}company/1004/nakuru-dental-clinic > Detail data not found"));
             Assert.Empty(session.Targets);
             Assert.False(session.IsProcessing);
             Assert.False(tool.Get<Button>("BtnContinue").Visible);

@@ -36,11 +36,7 @@ namespace Tests
             var session = tool.Get<AppSession>("Session");
             Assert.Equal(("Hotels", "2", true), (tool.Get<ComboBox>("Category").Text, tool.Get<TextBox>("LimitResults").Text, tool.Get<CheckBox>("IsDebug").Checked));
             Assert.Equal(("Hotels", 2, true), (session.Category, session.TargetLimit, tool.Get<AxBrowser>("Browser").Cfg.IsDebug));
-
-            var start = tool.Get<Button>("BtnProses");
-            start.PerformClick();
-            await Ui.Until(() => tool.Get<AxLog>("Log").Datas.Any(l => l.Message.EndsWith("targets in the list")), "the list pass");
-            start.PerformClick();
+            await Ui.RunListPass(tool);
             Assert.Equal(2, session.Targets.Count);
         });
 

@@ -92,6 +92,18 @@ namespace Tests
         public static object Call(this object owner, string method, params object[] args)
             => owner.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(owner, args);
 
+        public static bool Logged(FrmBusinesslistCoKe tool, Func<string, bool> message)
+            => tool.Get<AxLog>("Log").Datas.Any(l => message(l.Message));
+
+        /// <summary>Starts a run, waits for the end of its list pass, then stops it.</summary>
+        public static async Task RunListPass(FrmBusinesslistCoKe tool)
+        {
+            var start = tool.Get<Button>("BtnProses");
+            start.PerformClick();
+            await Until(() => Logged(tool, m => m.EndsWith("targets in the list")), "the list pass");
+            start.PerformClick();
+        }
+
         /// <summary>The tool window as the program builds it, shown and ready to start.</summary>
         public static async Task<FrmBusinesslistCoKe> StartTool()
         {
