@@ -176,7 +176,7 @@ namespace Obsalin
 
         private async void BtnOtherOptions_Click(object sender, EventArgs e)
         {
-            var frm = new FrmBusinesslistCoKeO
+            using var frm = new FrmBusinesslistCoKeO
             {
                 Account = Account,
                 ToolId = ToolId,
@@ -311,17 +311,18 @@ namespace Obsalin
             Browser.WebView.Source = new Uri(e);
         }
 
-        void OnTimerSaveToDb(object source, EventArgs e)
+        async void OnTimerSaveToDb(object source, EventArgs e)
         {
             try
             {
                 timerSaveToDb.Stop();
-                SaveToMyObsaLin();
+                await SaveToMyObsaLin();
             }
             catch { }
             finally
             {
-                timerSaveToDb.Start();
+                if (Session.IsProcessing)
+                    timerSaveToDb.Start();
             }
         }
 
@@ -538,12 +539,13 @@ namespace Obsalin
                 var ses = await cl.FetchFirstAsync<AppSessionHistory>(sqlHis, newSession.Base64Url, Account.Code);
                 if (ses != null)
                 {
+                    var historyId = ses.Id;
                     newSession.Adapt(ses);
                     await cl.ExecuteAsync($@"DELETE FROM {nameof(AppSessionHistory)} WHERE Account = @0 and Tool = @1 and SessionId = @2",
                         Account.Code, ToolCode, newSession.Id);
-                    newSession.Id = ses.Id;
+                    newSession.Id = historyId;
                     newSession.ExecutedTime = DateTime.Now;
-                    await cl.UpdateAsync(newSession);
+                    await cl.UpdateAsync(nameof(AppSessionHistory), "Id", newSession, newSession.Id, null);
                 } else
                 {
                     await cl.InsertAsync(nameof(AppSessionHistory), "Id", true, newSession);
@@ -555,7 +557,7 @@ namespace Obsalin
             }
         }
 
-        public async void SaveToMyObsaLin()
+        public async Task SaveToMyObsaLin()
         {
             try
             {
@@ -648,11 +650,12 @@ namespace Obsalin
                                             @10, @11, @12, @13, @14, @15, @16, @17, @18, 
                                             @19, @20, @21, @22, @23, @24, @25, @26, @27, @28, 
                                             @29, @30, @31, @32, @33, @34, @35, @36, @37, @38, 
-                                            @39, @40, @41, @42, @43, @44, @45, @46, @47)";
+                                            @39, @40, @41, @42, @43, @44, @45, @46, @47, @48,
+                                            @49, @50, @51, @52, @53)";
 
                             var queryOrg2 = @"UPDATE ""Organizations"" SET _idx = [_Idx] WHERE _idx = @0 and Account = @1 and ListId = @2;";
 
-                            var _idxOrg = (int)await cl.ExecuteAsync(@"UPDATE ScrapeRunning SET [_idx] = [_idx] + 1 WHERE Tool = @0;", ToolCode);
+                            var _idxOrg = (int)await cl.ExecuteReturnAsync(@"UPDATE ScrapeRunning SET [_idx] = [_idx] + 1 WHERE Tool = @0 RETURNING [_idx];", ToolCode);
                             var orgProps = new
                             {
                                 Count_ = ""
@@ -661,7 +664,7 @@ namespace Obsalin
                                 newBizList.CompanyEmail, _idxOrg, newBizList.BrandName, newBizList.Category, newBizList.CompanyWebsite, 
                                 newBizList.CompanyAddress, newBizList.Twitter, newBizList.LinkedIn, newBizList.Country, newBizList.CompanyPhone, 
                                 newBizList.ContactPersonName, "", "", "", ToolId, Account.Id, "", "", "", "", "", "", "", "", "",
-                                orgProps.Count_, orgProps.Count_, orgProps.Count_, orgProps.Count_, orgProps.Count_, "", "", "", "", "", "", "", "",
+                                orgProps.Count_, orgProps.Count_, orgProps.Count_, orgProps.Count_, orgProps.Count_, "", "", "", "", "", "", "",
                                 Account.Code, DateTime.Now, Account.Code, DateTime.Now, "", newBizList.Base64Id, newBizList.Base64Url, "", "", "", "", "", ToolCode);
 
                             var result2 = await cl.ExecuteAsync(queryOrg2, _idxOrg, Account.Code, Session.DataList);
@@ -683,21 +686,22 @@ namespace Obsalin
                                             @29, @30, @31, @32, @33, @34, @35, @36, @37, @38,
                                             @39, @40, @41, @42, @43, @44, @45, @46, @47, @48, 
                                             @49, @50, @51, @52, @53, @54, @55, @56, @57, @58, 
-                                            @59, @60, @61, @62)";
+                                            @59, @60, @61, @62, @63, @64, @65, @66, @67, @68,
+                                            @69)";
 
                             var queryInd2 = @"UPDATE ""Individuals"" SET _idx = [_Idx] WHERE _idx = @0 and Account = @1 and ListId = @2;";
 
-                            var _idxInd = (int)await cl.ExecuteAsync(@"UPDATE ScrapeRunning SET [_idx] = [_idx] + 1 WHERE Tool = @0;", ToolCode);
+                            var _idxInd = (int)await cl.ExecuteReturnAsync(@"UPDATE ScrapeRunning SET [_idx] = [_idx] + 1 WHERE Tool = @0 RETURNING [_idx];", ToolCode);
                             var indProps = new
                             {
                                 Count_ = ""
                             };
                             var result1 = await cl.ExecuteAsync(queryInd1, _idxInd, Account.Code, Session.DataList, Session.GetOpeningUrl(), "", newBizList.CompanyEmail, _idxInd, 
                                 newBizList.ContactPersonTitle, newBizList.ContactPersonName, "Title", newBizList.Category, "", newBizList.CompanyWebsite, newBizList.Country, 
-                                newBizList.CompanyMobile, newBizList.CompanyPhone, newBizList.CompanyFax, newBizList.CompanyAddress, "", "", "", newBizList.Facebook, newBizList.Instagram, 
+                                newBizList.CompanyMobile, newBizList.CompanyPhone, newBizList.CompanyFax, newBizList.CompanyAddress, "", "", newBizList.Facebook, newBizList.Instagram, 
                                 newBizList.LinkedIn, newBizList.YouTube, newBizList.Twitter, newBizList.City, "", newBizList.BrandName, "", Account.Code, Account.Code, "", "", 
-                                "", "", indProps.Count_, ToolId, Account.Id, "", "", "", "", "", "", "", "",
-                                indProps.Count_, indProps.Count_, indProps.Count_, indProps.Count_, indProps.Count_, "", "", "", "", "", "", "", "",
+                                "", "", indProps.Count_, ToolId, Account.Id, "", "", "", "", "", "", "",
+                                indProps.Count_, indProps.Count_, indProps.Count_, indProps.Count_, indProps.Count_, "", "", "", "", "", "", "",
                                 Account.Code, DateTime.Now, Account.Code, DateTime.Now, "", newBizList.Base64Id, newBizList.Base64Url, "", "", "", "", "", ToolCode);
 
                             var result2 = await cl.ExecuteAsync(queryInd2, _idxInd, Account.Code, Session.DataList);
@@ -706,7 +710,10 @@ namespace Obsalin
                     }
                 }
             }
-            catch { /*Do nothing*/ }
+            catch (Exception ex)
+            {
+                AddLog($"[SAVE_TO_DB ERROR] {ex.Message}", "(Error)", true);
+            }
         }
 
         public async Task SetDataList(bool CallFromRefresh = false)

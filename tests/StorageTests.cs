@@ -1,5 +1,6 @@
 using Obsalin;
 using System;
+using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -99,23 +100,37 @@ namespace Tests
         });
 
         [Fact]
-        public void The_save_timer_stores_the_first_lead_and_the_refused_organization_insert_ends_the_pass() => Ui.Run(async () =>
+        public void The_save_timer_stores_each_lead_with_an_organization_or_individual_row_under_a_key_of_its_own() => Ui.Run(async () =>
         {
             var tool = await Ui.StartTool();
-            await WithResults(tool);
+            var result = await WithResults(tool);
             tool.Get<AppSession>("Session").DataList = 7;
-
             var timer = tool.Get<System.Timers.Timer>("timerSaveToDb");
+            using var db = new DataContext("localDB");
+            string[] Rows(string sql) => db.Fetch<string>(sql).ToArray();
+
             timer.Enabled = true;
-            await Ui.Until(() => Count("IndividualSelect") > 0, "the first lead's rows", 10);
+            await Ui.Until(() => Count("Organizations") == 2, "the organizations", 10);
             timer.Enabled = false;
 
-            using var db = new DataContext("localDB");
             var lead = db.Fetch<BusinesslistCoKe>("select * from BusinesslistCoKe").First();
             Assert.Equal(("Nairobi Fresh Farms", "202223344", "BusinesslistCoKe"), (lead.ProfileName, lead.CompanyPhone, lead.Type));
             Assert.Equal(lead._idx, db.ExecuteScalar<int>("select IndividualId from IndividualSelect where ListId = 7 and TblName = 'FrmBusinesslistCoKe'"));
-            Assert.Equal(0, db.ExecuteScalar<int>("select count(*) from BusinesslistCoKe where ProfileName = 'Kisumu Builders'"));
-            Assert.Equal(0, Count("Organizations"));
+            Assert.Equal(new[] { "202223344 demo 7 FrmBusinesslistCoKe", "572021188 demo 7 FrmBusinesslistCoKe" },
+                Rows("select Phone || ' ' || CreatedBy || ' ' || ListId || ' ' || Tool from Organizations order by _idx"));
+            Assert.Equal(2, Count("(select distinct _idx from Organizations)"));
+
+            var table = (DataTable)result.TableResult.DataSource;
+            table.Rows[0]["Contact Person"] = "Jane Otieno";
+            table.Rows[1]["Contact Person"] = "John Kamau";
+            timer.Enabled = true;
+            await Ui.Until(() => Count("Individuals") == 2, "the individuals", 10);
+            timer.Enabled = false;
+
+            Assert.Equal(new[] { "Jane Otieno 202223344 demo FrmBusinesslistCoKe", "John Kamau 572021188 demo FrmBusinesslistCoKe" },
+                Rows("select FirstName || ' ' || Phone || ' ' || CreatedBy || ' ' || Tool from Individuals order by _idx"));
+            Assert.Equal(2, Count("(select distinct _idx from Individuals)"));
+            Assert.Equal(2, Count("Organizations"));
         });
     }
 }
