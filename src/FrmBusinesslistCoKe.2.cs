@@ -61,19 +61,8 @@ namespace Obsalin
 
         public void ShowWaiting(int inSecond)
         {
-            Invoke(
-                new Action(() =>
-                {
-                    var i = 0;
-                    while (true)
-                    {
-                        if (i == inSecond)
-                            break;
-                        System.Threading.Thread.Sleep(1000);
-                        i++;
-                    }
-                })
-            );
+            if (inSecond > 0)
+                Invoke(new Action(new WaitingDisplay { Owner = this, inSecond = inSecond }.UpdateWaitingIndicator));
         }
 
         public void AddLog(string Message, string Category = "Info", bool AddToDebug = true)

@@ -60,7 +60,7 @@ namespace Obsalin
 			BtnExportToExcel.Visible = Result.Datas.Count > 0;
 			timerSaveSetting.Enabled = false;
 			timerSaveToDb.Enabled = false;
-			Session.LastUpdate = DateTime.Now;
+			Session.LastUpdate = DateTime.UtcNow;
 			SaveSession(false);
 		}
 

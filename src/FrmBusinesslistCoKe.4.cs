@@ -394,6 +394,7 @@ namespace Obsalin
                 {
                     State = -2;
                     PreviousFilterUrls = null;
+                    SettingsDialog?.Dispose();
                     SettingsDialog = null;
                     Builder.SetException(exception);
                     return;

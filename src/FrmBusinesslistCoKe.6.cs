@@ -84,7 +84,7 @@ namespace Obsalin
                                 if (ShopTitle != null)
                                 {
                                     //注入JavaScript代码调用
-                                    string AutoAddress = await ShopTitle.EvaluateFunctionAsync<string>("el => el.parentElement.parentElement.querySelector('address,.js-address').innerText", ShopTitle);
+                                    string AutoAddress = await ShopTitle.EvaluateFunctionAsync<string>("el => el.parentElement.parentElement.querySelector('address,.js-address')?.innerText ?? ''", ShopTitle);
 
                                     AutoAddress = AutoAddress.Split(Module1.SERT("淖", 245001706)).FirstOrDefault().Trim();
                                     AutoAddress = AutoAddress.Replace(Module1.SERT("葒", 1465812094), "").Trim();
@@ -152,7 +152,7 @@ namespace Obsalin
                                         if (phone.Contains(Module1.SERT("༭", 2038697730)))
                                         {
                                             phone = phone.Split(Module1.SERT("炑", 1432187070)).FirstOrDefault();
-                                            if (string.IsNullOrEmpty(phone))
+                                            if (!string.IsNullOrEmpty(phone))
                                             {
                                                 lead.Phone = CleanPhone(phone, keyword, Module1.SERT("㖜", 1858680236),
                                                     Module1.SERT("덷", 429765466), Module1.SERT("剻", 137843280), Module1.SERT("\uEEBA", 1930686106),
@@ -337,7 +337,7 @@ namespace Obsalin
                                 Session.Targets.RemoveAll(context.MatchesTargetIdFourth);
                                 Result.AddData(lead);
 
-                                Session.LastUpdate = DateTime.Now;
+                                Session.LastUpdate = DateTime.UtcNow;
                                 SaveSession(false);
 
                                 ((dynamic)FrmMenu).ReCount(Account, Result.Datas.Count.ToString());
@@ -366,7 +366,7 @@ namespace Obsalin
                 StopScrape();
                 timerSaveSetting.Enabled = false;
                 Session.LastProcess = "";
-                Session.LastUpdate = DateTime.Now;
+                Session.LastUpdate = DateTime.UtcNow;
                 SaveSession(false);
 
                 step = 24;
@@ -389,6 +389,7 @@ namespace Obsalin
             catch (Exception ex)
             {
                 AddLog(string.Format("{0} > 系统错误：{1}", step, ex.Message), Module1.SERT("狿狈狈狕狈", 1632662202), true);
+                StopScrape();
             }
 
             string CleanPhone(string value, string keywordText, string replacement, params string[] noise)

@@ -17,7 +17,7 @@ namespace Tests
         const string Site = "https://www.businesslist.co.ke/";
 
         [Fact]
-        public void Start_collects_the_category_links_then_the_detail_pass_ends_in_its_script_error_and_Stop_ends_the_run() => Ui.Run(async () =>
+        public void Start_collects_the_category_links_then_the_detail_pass_ends_the_run_at_its_script_error_and_Stop_ends_a_run() => Ui.Run(async () =>
         {
             var tool = await Ui.StartTool();
             tool.Get<TextBox>("LimitResults").Text = "3";
@@ -29,7 +29,11 @@ namespace Tests
             Assert.Equal(new[] { "1001/nairobi-fresh-farms", "1002/mombasa-auto-parts", "1003/kisumu-builders" },
                 session.Targets.Select(t => t.ExtId.Replace(Site + "company/", "")));
             Assert.Equal("Nairobi Fresh Farms", session.Targets[0].Name);
+            Assert.False(session.IsProcessing);
+            Assert.False(tool.Get<System.Timers.Timer>("timerSaveToDb").Enabled);
 
+            start.PerformClick();
+            Assert.True(session.IsProcessing);
             start.PerformClick();
             Assert.False(session.IsProcessing);
             Assert.Equal("Start", start.Text);
@@ -42,11 +46,14 @@ namespace Tests
         {
             var tool = await Ui.StartTool();
             var session = tool.Get<AppSession>("Session");
-            session.Cfg.IntervalDetailMin = session.Cfg.IntervalDetailMax = 0;
+            session.Cfg.IntervalDetailMin = session.Cfg.IntervalDetailMax = 1;
             session.Targets.Add(new LeadTarget { Id = 1, ExtId = "1004", Name = "Nakuru Dental Clinic", Url = Site + "company/1004/nakuru-dental-clinic" });
             Ui.Answer(dialog => dialog.Close());
 
             tool.Call("BtnContinue_Click", null, EventArgs.Empty);
+            var waiting = tool.Get<Control>("Waiting");
+            await Ui.Until(() => waiting.Visible, "the waiting indicator during the pause", 5);
+            await Ui.Until(() => !waiting.Visible, "the waiting indicator hidden after the pause", 5);
 
             await Ui.Until(() => Ui.Logged(tool, m => m == "Business list completed!"), "the end of the detail pass");
             Assert.True(Ui.Logged(tool, m => m == $"5 > {Site}company/1004/nakuru-dental-clinic > Detail data not found"));
