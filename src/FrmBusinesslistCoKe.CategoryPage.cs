@@ -21,14 +21,12 @@ namespace Obsalin
 				if (Browser != null)
 				{
 					Browser.WebView.Stop();
-					var nawaitResult = await Browser.NavigateAndWaitAsync(url, 30000);
+					await Browser.NavigateAndWaitAsync(url, 30000);
 				}
 			}
 			catch (Exception ex)
 			{
-				Exception ex2 = ex;
-				Exception ex3 = ex2;
-				AddLog(string.Format(Module1.SERT("", 1490716544), num, ex3.Message), Module1.SERT("", 1663826398), true);
+				AddLog(string.Format(Module1.SERT("", 1490716544), num, ex.Message), Module1.SERT("", 1663826398), true);
 			}
 		}
 

@@ -268,7 +268,7 @@ namespace Obsalin
 
                                 step = 14;
                                 {
-                                    var elWait = await Driver.WaitElementSafe(Module1.SERT("ККѝЇѮсѐэсНМЈВѧѐуќѐтцВѨ", 1678902325), true, 30000);
+                                    await Driver.WaitElementSafe(Module1.SERT("ККѝЇѮсѐэсНМЈВѧѐуќѐтцВѨ", 1678902325), true, 30000);
                                 }
 
                                 //Reviews
@@ -343,10 +343,7 @@ namespace Obsalin
                                 ((dynamic)FrmMenu).ReCount(Account, Result.Datas.Count.ToString());
 
                                 step = 20;
-                                Invoke(new Action(() =>
-                                {
-                                    Progres.Value += 1;
-                                }));
+                                Invoke(new Action(IncrementProgress));
 
                                 step = 21;
                                 if (Session.IsDebug) AddLog(JsonConvert.SerializeObject(lead), Module1.SERT("햒햵햽햴", 116970971), true);

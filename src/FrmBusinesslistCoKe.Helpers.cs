@@ -106,9 +106,7 @@ namespace Obsalin
 
         public async Task<List<HtmlElement>> GetList()
         {
-            var Elements = await Driver.QuerySelectorAll("[data-cy=\"listing-title-link\"]");
-
-            return Elements;
+            return await Driver.QuerySelectorAll("[data-cy=\"listing-title-link\"]");
         }
     }
 }

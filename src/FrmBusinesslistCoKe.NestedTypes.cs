@@ -40,8 +40,7 @@ namespace Obsalin
                                 Owner.Log.AdaPerubahan = true;
                                 Owner.Result.Datas = Owner.Session.Results;
                                 Owner.Result.AdaPerubahan = true;
-                                int count = Owner.Result.Datas.Count;
-                                ((dynamic)Owner.FrmMenu).ReCount(Owner.Account, count.ToString());
+                                ((dynamic)Owner.FrmMenu).ReCount(Owner.Account, Owner.Result.Datas.Count.ToString());
                                 Owner.timerSaveSetting.Enabled = true;
                                 initAwaiter = Owner.Browser.InitDriver("").GetAwaiter();
                             }

@@ -183,8 +183,7 @@ namespace Obsalin
                 ToolCode = ToolCode,
                 ToolName = ToolName
             };
-            var busiesCategory = frm.ds;
-            frm.ShowCategories(busiesCategory, Category.Tag.ToStr());
+            frm.ShowCategories(frm.ds, Category.Tag.ToStr());
             Session = await GetAppSession(Account.Code, ToolCode);
             frm.BtnSaveSetting.Visible = false;
             if (frm.ShowDialog() == DialogResult.OK)
@@ -411,8 +410,6 @@ namespace Obsalin
             AddLog(T._("Save session!"), T._("(Info)"));
             try
             {
-                var now = DateTime.Now;
-                var url = "";
                 var busiesCategory = GetCategoryId(Category.Text.TrimEx());
 
                 var rowCount = Result.TableResult.Rows.Count;
@@ -428,7 +425,7 @@ namespace Obsalin
                     Account = Account.Code,
                     Tool = ToolCode,
                     ToolName = ToolName,
-                    BaseUrl = url,
+                    BaseUrl = "",
                     Query = null,
                     Type = null,
                     ListNumber = $"{busiesCategory} - {listNumber}".TrimEx(),
@@ -439,7 +436,7 @@ namespace Obsalin
                     ChannelId = null,
                     IsProcessing = Session.IsProcessing.ToByte(),
                     IsBlock = false.ToByte(),
-                    IsSaveData = SaveData ? true.ToByte() : false.ToByte(),
+                    IsSaveData = SaveData.ToByte(),
                     CountsOf = true.ToByte(),
                     UntilMark = 1,
                     OnlyToday = false.ToByte(),
@@ -656,18 +653,14 @@ namespace Obsalin
                             var queryOrg2 = @"UPDATE ""Organizations"" SET _idx = [_Idx] WHERE _idx = @0 and Account = @1 and ListId = @2;";
 
                             var _idxOrg = (int)await cl.ExecuteReturnAsync(@"UPDATE ScrapeRunning SET [_idx] = [_idx] + 1 WHERE Tool = @0 RETURNING [_idx];", ToolCode);
-                            var orgProps = new
-                            {
-                                Count_ = ""
-                            };
-                            var result1 = await cl.ExecuteAsync(queryOrg1, _idxOrg, Account.Code, Session.DataList, Session.GetOpeningUrl(), 
+                            await cl.ExecuteAsync(queryOrg1, _idxOrg, Account.Code, Session.DataList, Session.GetOpeningUrl(), 
                                 newBizList.CompanyEmail, _idxOrg, newBizList.BrandName, newBizList.Category, newBizList.CompanyWebsite, 
                                 newBizList.CompanyAddress, newBizList.Twitter, newBizList.LinkedIn, newBizList.Country, newBizList.CompanyPhone, 
                                 newBizList.ContactPersonName, "", "", "", ToolId, Account.Id, "", "", "", "", "", "", "", "", "",
-                                orgProps.Count_, orgProps.Count_, orgProps.Count_, orgProps.Count_, orgProps.Count_, "", "", "", "", "", "", "",
+                                "", "", "", "", "", "", "", "", "", "", "", "",
                                 Account.Code, DateTime.Now, Account.Code, DateTime.Now, "", newBizList.Base64Id, newBizList.Base64Url, "", "", "", "", "", ToolCode);
 
-                            var result2 = await cl.ExecuteAsync(queryOrg2, _idxOrg, Account.Code, Session.DataList);
+                            await cl.ExecuteAsync(queryOrg2, _idxOrg, Account.Code, Session.DataList);
                         }
                         else
                         {
@@ -692,19 +685,15 @@ namespace Obsalin
                             var queryInd2 = @"UPDATE ""Individuals"" SET _idx = [_Idx] WHERE _idx = @0 and Account = @1 and ListId = @2;";
 
                             var _idxInd = (int)await cl.ExecuteReturnAsync(@"UPDATE ScrapeRunning SET [_idx] = [_idx] + 1 WHERE Tool = @0 RETURNING [_idx];", ToolCode);
-                            var indProps = new
-                            {
-                                Count_ = ""
-                            };
-                            var result1 = await cl.ExecuteAsync(queryInd1, _idxInd, Account.Code, Session.DataList, Session.GetOpeningUrl(), "", newBizList.CompanyEmail, _idxInd, 
+                            await cl.ExecuteAsync(queryInd1, _idxInd, Account.Code, Session.DataList, Session.GetOpeningUrl(), "", newBizList.CompanyEmail, _idxInd, 
                                 newBizList.ContactPersonTitle, newBizList.ContactPersonName, "Title", newBizList.Category, "", newBizList.CompanyWebsite, newBizList.Country, 
                                 newBizList.CompanyMobile, newBizList.CompanyPhone, newBizList.CompanyFax, newBizList.CompanyAddress, "", "", newBizList.Facebook, newBizList.Instagram, 
                                 newBizList.LinkedIn, newBizList.YouTube, newBizList.Twitter, newBizList.City, "", newBizList.BrandName, "", Account.Code, Account.Code, "", "", 
-                                "", "", indProps.Count_, ToolId, Account.Id, "", "", "", "", "", "", "",
-                                indProps.Count_, indProps.Count_, indProps.Count_, indProps.Count_, indProps.Count_, "", "", "", "", "", "", "",
+                                "", "", "", ToolId, Account.Id, "", "", "", "", "", "", "",
+                                "", "", "", "", "", "", "", "", "", "", "", "",
                                 Account.Code, DateTime.Now, Account.Code, DateTime.Now, "", newBizList.Base64Id, newBizList.Base64Url, "", "", "", "", "", ToolCode);
 
-                            var result2 = await cl.ExecuteAsync(queryInd2, _idxInd, Account.Code, Session.DataList);
+                            await cl.ExecuteAsync(queryInd2, _idxInd, Account.Code, Session.DataList);
                         }
 
                     }
