@@ -6,18 +6,18 @@ namespace Obsalin
 {
 	public partial class FrmBusinesslistCoKe : FrmWithCallBack
 	{
-		private async void FrmBusinesslist_Load(object sender, EventArgs e)
+		private async void OpenCategoryPage(object sender, EventArgs e)
 		{
-			int num = 0;
+			int step = 0;
 			try
 			{
-				num = 1;
+				step = 1;
 				Session.Category = Category.Text;
-				num = 2;
+				step = 2;
 				string categoryId = GetCategoryId(Session.Category);
-				num = 3;
+				step = 3;
 				string url = UrlUtama + Module1.SERT("ᒦ", 653005961) + categoryId;
-				num = 4;
+				step = 4;
 				if (Browser != null)
 				{
 					Browser.WebView.Stop();
@@ -26,7 +26,7 @@ namespace Obsalin
 			}
 			catch (Exception ex)
 			{
-				AddLog(string.Format(Module1.SERT("", 1490716544), num, ex.Message), Module1.SERT("", 1663826398), true);
+				AddLog(string.Format(Module1.SERT("", 1490716544), step, ex.Message), Module1.SERT("", 1663826398), true);
 			}
 		}
 

@@ -117,7 +117,7 @@ namespace Obsalin
             MnClearCache.Click += MnClearCache_Click;
             MnTest.Click += MnTest_Click;
             MnSetting.Click += MnSetting_Click;
-            Category.SelectedIndexChanged += FrmBusinesslist_Load;
+            Category.SelectedIndexChanged += OpenCategoryPage;
             Category.SelectedIndexChanged += Category_SelectedIndexChanged;
             SaveToList.AfterSelect += SaveToList_AfterSelect;
             LimitResults.KeyDown += LimitResults_KeyDown;

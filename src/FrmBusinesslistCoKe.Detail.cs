@@ -23,7 +23,7 @@ namespace Obsalin
             {
                 //;;;一.初始化
                 var progress = new ProgressTracker();
-                progress.Owner2 = this;
+                progress.Owner = this;
                 step = 1;
                 int index = 0;
                 progress.Total = Session.Targets.Count;
@@ -39,7 +39,7 @@ namespace Obsalin
 
                     step = 3;
                     Lead lead = target.Adapt<Lead>();
-                    context.Target = lead;
+                    context.Lead = lead;
                     index = index + 1;
                     _link = lead.Url;
 
@@ -61,15 +61,15 @@ namespace Obsalin
                     else
                     {
                         step = 6;
-                        string text2 = "";
+                        string title = "";
                         var wait = await Driver.WaitForXPathAsync($"//title");
                         if (wait != null)
                         {
-                            text2 = await wait.EvaluateFunctionAsync<string>(Module1.SERT("⼷⽲⽯⽬⽲⼷⽼⼺⼠⼷⼴", 817704786), wait);
+                            title = await wait.EvaluateFunctionAsync<string>(Module1.SERT("⼷⽲⽯⽬⽲⼷⽼⼺⼠⼷⼴", 817704786), wait);
                         }
 
                         step = 8;
-                        if (string.IsNullOrEmpty(text2))
+                        if (string.IsNullOrEmpty(title))
                         {
                             AddLog(string.Format("{0} > {1} > {2}", step, lead.Url, BaseConfig<FormTextConfig>.Current.LinkToUserNotFound), Module1.SERT("彾彉彉彔彉", 871980859), true);
                             Session.Targets.RemoveAll(context.MatchesTargetIdSecond);
@@ -94,11 +94,11 @@ namespace Obsalin
 
                             //City
                             {
-                                var Window = await Driver.FindElementSafe(Module1.SERT("ᙅᙅᘎᘃᘜᘱᘪᘉᘆᘋᘙᘙᙗᙍᘞᘏᘒᘞᙊᘆᘅᘉᘋᘞᘃᘅᘄᙍᘷᙅᘋᘱᘉᘅᘄᘞᘋᘃᘄᘙᙂᘪᘉᘆᘋᘙᘙᙆᙍᘉᘃᘞᘓᙍᙃᘷ", 1673533034), true);
-                                if (Window != null)
+                                var elCity = await Driver.FindElementSafe(Module1.SERT("ᙅᙅᘎᘃᘜᘱᘪᘉᘆᘋᘙᘙᙗᙍᘞᘏᘒᘞᙊᘆᘅᘉᘋᘞᘃᘅᘄᙍᘷᙅᘋᘱᘉᘅᘄᘞᘋᘃᘄᘙᙂᘪᘉᘆᘋᘙᘙᙆᙍᘉᘃᘞᘓᙍᙃᘷ", 1673533034), true);
+                                if (elCity != null)
                                 {
-                                    await Window.ScrollIntoViewIfNeededAsync();
-                                    lead.City = await Window.EvaluateFunctionAsync<string>("el => el.innerText", Window);
+                                    await elCity.ScrollIntoViewIfNeededAsync();
+                                    lead.City = await elCity.EvaluateFunctionAsync<string>("el => el.innerText", elCity);
                                 }
                             }
 
@@ -115,7 +115,7 @@ namespace Obsalin
                             lead.Category = Session.Category;
 
                             step = 11;
-                            lead.ExtId = StringHelper.GetBetween(text2, "", Module1.SERT("枚", 520054709));
+                            lead.ExtId = StringHelper.GetBetween(title, "", Module1.SERT("枚", 520054709));
 
                             var duplicate = Result.Datas.Where(context.MatchesLeadExtId).FirstOrDefault();
                             if (duplicate != null)
@@ -195,10 +195,10 @@ namespace Obsalin
                                 }
 
                                 {
-                                    var elMember = await Driver.FindElementSafe($"//div[starts-with(@class,'business-phone-')]", true);
-                                    if (elMember != null)
+                                    var elBusinessPhone = await Driver.FindElementSafe($"//div[starts-with(@class,'business-phone-')]", true);
+                                    if (elBusinessPhone != null)
                                     {
-                                        var information = await elMember.EvaluateFunctionAsync<string>("el => el.innerText", elMember);
+                                        var information = await elBusinessPhone.EvaluateFunctionAsync<string>("el => el.innerText", elBusinessPhone);
 
                                         if (string.IsNullOrEmpty(lead.Phone))
                                         {
@@ -327,9 +327,9 @@ namespace Obsalin
                                     {
                                         await elHours.ScrollIntoViewIfNeededAsync();
 
-                                        var businessSince = await elHours.EvaluateFunctionAsync<string>("el => el.innerHTML", elHours);
-                                        businessSince = businessSince.Replace(Module1.SERT("㓆", 1180513487), "").Replace(Module1.SERT("蓊", 1657898176), Module1.SERT("볕벉볕", 83344629));
-                                        lead.OpenHours = businessSince;
+                                        var openHours = await elHours.EvaluateFunctionAsync<string>("el => el.innerHTML", elHours);
+                                        openHours = openHours.Replace(Module1.SERT("㓆", 1180513487), "").Replace(Module1.SERT("蓊", 1657898176), Module1.SERT("볕벉볕", 83344629));
+                                        lead.OpenHours = openHours;
                                     }
                                 }
 
@@ -354,9 +354,9 @@ namespace Obsalin
                     }
 
                     step = 22;
-                    int delayReviews = new RandomGenerator().RandomNumber(Session.Cfg.IntervalDetailMin, Session.Cfg.IntervalDetailMax);
-                    ShowWaiting(delayReviews);
-                    await Task.Delay(delayReviews * 1000); //sec
+                    int delayDetail = new RandomGenerator().RandomNumber(Session.Cfg.IntervalDetailMin, Session.Cfg.IntervalDetailMax);
+                    ShowWaiting(delayDetail);
+                    await Task.Delay(delayDetail * 1000); //sec
                 }
 
                 step = 23;

@@ -32,8 +32,8 @@ namespace Obsalin
                         if (Owner.IsLastSessionNotCompleted)
                         {
                             Owner.IsLastSessionNotCompleted = false;
-                            finished = Owner.ShowAskDialog(global::Module1.SERT("", 992391203), BaseConfig<FormTextConfig>.Current.SessionNotCompleted.Replace(global::Module1.SERT("", 252901366), Owner.ToolName), UIStyle.Orange, true);
-                            if (finished)
+                            continueSession = Owner.ShowAskDialog(global::Module1.SERT("", 992391203), BaseConfig<FormTextConfig>.Current.SessionNotCompleted.Replace(global::Module1.SERT("", 252901366), Owner.ToolName), UIStyle.Orange, true);
+                            if (continueSession)
                             {
                                 Owner.BtnContinue.Visible = true;
                                 Owner.Log.Datas = Owner.Session.Logs;
@@ -64,7 +64,7 @@ namespace Obsalin
                             }
                             if (!initAwaiter.IsCompleted)
                             {
-                                State = finished ? 0 : 1;
+                                State = continueSession ? 0 : 1;
                                 awaiter = initAwaiter;
                                 RunAsyncStateMachine self = this;
                                 Builder.AwaitUnsafeOnCompleted(ref initAwaiter, ref self);
@@ -272,7 +272,7 @@ namespace Obsalin
         {
             public int Total;
 
-            public FrmBusinesslistCoKe Owner2;
+            public FrmBusinesslistCoKe Owner;
 
             public ProgressTracker()
             {
@@ -280,15 +280,15 @@ namespace Obsalin
 
             internal void UpdateProgress()
             {
-                Owner2.Progres.Value = 0;
-                Owner2.Progres.Maximum = Total;
-                Owner2.Progres.Visible = true;
+                Owner.Progres.Value = 0;
+                Owner.Progres.Maximum = Total;
+                Owner.Progres.Visible = true;
             }
         }
 
         private sealed class LeadContext
         {
-            public Lead Target;
+            public Lead Lead;
 
             public LeadContext()
             {
@@ -296,27 +296,27 @@ namespace Obsalin
 
             internal bool MatchesTargetIdFirst(LeadTarget x)
             {
-                return x.Id == Target.Id;
+                return x.Id == Lead.Id;
             }
 
             internal bool MatchesTargetIdSecond(LeadTarget x)
             {
-                return x.Id == Target.Id;
+                return x.Id == Lead.Id;
             }
 
             internal bool MatchesLeadExtId(Lead x)
             {
-                return x.ExtId == Target.ExtId;
+                return x.ExtId == Lead.ExtId;
             }
 
             internal bool MatchesTargetIdThird(LeadTarget x)
             {
-                return x.Id == Target.Id;
+                return x.Id == Lead.Id;
             }
 
             internal bool MatchesTargetIdFourth(LeadTarget x)
             {
-                return x.Id == Target.Id;
+                return x.Id == Lead.Id;
             }
         }
 

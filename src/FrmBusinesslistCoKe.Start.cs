@@ -22,7 +22,7 @@ namespace Obsalin
 			SetupBrowser();
 			Session.OpeningUrl = Browser.Cfg.OpeningUrl;
 			await Browser.InitBrowser();
-			FrmBusinesslist_Load(this, EventArgs.Empty);
+			OpenCategoryPage(this, EventArgs.Empty);
 			timerSaveSetting.SynchronizingObject = this;
 			timerSaveToDb.SynchronizingObject = this;
 			timerSaveToDb.Elapsed += OnTimerSaveToDb;
@@ -50,7 +50,7 @@ namespace Obsalin
 
 		/// <summary>List pass: the category page's company links become the session's targets (no duplicate ExtId,
 		/// up to the limit); then the detail pass.</summary>
-		private async Task scrape_IsProcessing()
+		private async Task ScrapeList()
 		{
 			timerSaveSetting.Enabled = true;
 			timerSaveToDb.Enabled = true;
@@ -92,7 +92,7 @@ namespace Obsalin
 
 			private TaskAwaiter<bool> awaiter;
 
-			private bool finished;
+			private bool continueSession;
 		}
 	}
 }

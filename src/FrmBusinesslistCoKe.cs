@@ -290,7 +290,7 @@ namespace Obsalin
 
             if (Session.IsProcessing == true)
             {
-                await scrape_IsProcessing();
+                await ScrapeList();
             }
         }
 
@@ -332,10 +332,10 @@ namespace Obsalin
 
         void SetupBrowser()
         {
-            var i = 0;
+            var step = 0;
             try
             {
-                i = 1;
+                step = 1;
                 var session = string.Concat(App.PathSessions, Account.Code, "\\", Account.Id, "_");
                 var category = GetCategoryId(Session.Category);
                 var url = UrlUtama + $"?cat={category}";
@@ -354,17 +354,17 @@ namespace Obsalin
                 };
 
                 Browser = new AxBrowser(cfg);
-                i = 2;
+                step = 2;
                 Browser.BrowserInitiated += OnBrowserInitiated;
                 Browser.BrowserReady += OnBrowserReady;
                 Browser.DriverInitiated += OnDriverInitiated;
                 Browser.ResponseFiltered += OnResponseFiltered;
-                i = 3;
+                step = 3;
                 MainContainer.Panel1.Controls.Add(Browser.WebView);
             }
             catch (Exception ex)
             {
-                AddLog($"[SETUP_BROWSER ERROR {i}] {ex.Message}", "(Error)", true);
+                AddLog($"[SETUP_BROWSER ERROR {step}] {ex.Message}", "(Error)", true);
             }
         }
 
@@ -406,17 +406,17 @@ namespace Obsalin
                 return;
 
             var logName = $"Log_{DateTime.Now:yyyyMMdd-HHmm}";
-            var Log_ = new NLogger(logName);
+            var fileLog = new NLogger(logName);
             AddLog(T._("Save session!"), T._("(Info)"));
             try
             {
-                var busiesCategory = GetCategoryId(Category.Text.TrimEx());
+                var categoryId = GetCategoryId(Category.Text.TrimEx());
 
                 var rowCount = Result.TableResult.Rows.Count;
                 var start = (rowCount == 0) ? 0 : Result.TableResult.RowIdx(0).ToInt();
                 var end = (rowCount == 0) ? 0 : Result.TableResult.RowIdx(rowCount - 1).ToInt();
                 var listNumber = $@"{(start == 0 ? "" : $"Page {start:N0} - {end:N0}")}";
-                var sessionName = $"{busiesCategory} - {listNumber}".TrimEx();
+                var sessionName = $"{categoryId} - {listNumber}".TrimEx();
 
                 var newSession = new Obsalin.Shared.ObsalinModels.AppSession
                 {
@@ -428,8 +428,8 @@ namespace Obsalin
                     BaseUrl = "",
                     Query = null,
                     Type = null,
-                    ListNumber = $"{busiesCategory} - {listNumber}".TrimEx(),
-                    Category = busiesCategory,
+                    ListNumber = $"{categoryId} - {listNumber}".TrimEx(),
+                    Category = categoryId,
                     Country = null,
                     Prov = null,
                     City = null,
@@ -471,7 +471,7 @@ namespace Obsalin
                 foreach (DataRow row in (Result.TableResult.DataSource as DataTable).Rows)
                 {
                     i++;
-                    Log_.Write($"*** [SAVE_SESSION] Processing row {i} of {rowCount}", false, true);
+                    fileLog.Write($"*** [SAVE_SESSION] Processing row {i} of {rowCount}", false, true);
 
                     var newSessDetail = new AppSessionDetail
                     {
@@ -482,7 +482,7 @@ namespace Obsalin
                         SessionName = sessionName,
                         Idx = row.Field<int>("RowIdx"),
                         Result = newSession.TypeList,
-                        Category = busiesCategory,
+                        Category = categoryId,
                         ProfileName = row.Field<string>("Name"),
                         ContactPersonTitle = row.Field<string>("Title"),
                         ContactPersonName = row.Field<string>("Contact Person"),
@@ -550,7 +550,7 @@ namespace Obsalin
             }
             catch (Exception e)
             {
-                Log_.Write($"*** [SAVE_SESSION ERROR] {e.Message}", true);
+                fileLog.Write($"*** [SAVE_SESSION ERROR] {e.Message}", true);
             }
         }
 
@@ -563,7 +563,7 @@ namespace Obsalin
                 {
                     foreach (DataRow row in src.Rows)
                     {
-                        var row000 = row.ToJson();
+                        var rowJson = row.ToJson();
                         using var cl = new DataContext("localDB");
                         var runId = (int) await cl.ExecuteReturnAsync("INSERT OR REPLACE INTO ScrapeRunning(Tool, [_idx]) SELECT @0, 0 WHERE NOT EXISTS(SELECT 1 FROM ScrapeRunning WHERE Tool = @0);",
                             ToolCode);
@@ -620,7 +620,7 @@ namespace Obsalin
                             UpdatedTime = DateTime.Now,
                             UpdatedBy = Account.Code,
                             Action = "Insert",
-                            StrValue1 = row000,
+                            StrValue1 = rowJson,
                             StrValue2 = strValue2,
                             StrValue3 = strValue3
                         };
