@@ -21,7 +21,6 @@ namespace Obsalin
             string _link = "";
             try
             {
-                //;;;一.初始化
                 var progress = new ProgressTracker();
                 progress.Owner = this;
                 step = 1;

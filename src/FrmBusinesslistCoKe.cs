@@ -143,7 +143,6 @@ namespace Obsalin
             }
 
             SaveToList.ClearNodes();
-            //#localDB
             var sql = $"select *, Description RootText, Id RootValue from {nameof(AppList)} where Account = @0 order by Id";
             using var cl = new DataContext("localDB");
             var ds = (await cl.FetchAsync<AppList>(sql, Account.Code)).ToList();
@@ -732,7 +731,6 @@ namespace Obsalin
 
             Session = await GetAppSession(Account.Code, ToolCode);
 
-            //#LocalDB
             var sql = $"select Id RootValue, Description RootText FROM {nameof(AppList)} where Account = @0 order by Description";
             using var cl = new DataContext("localDB");
             var ds = (await cl.FetchAsync<IndividualSelect>(sql, Account.Code)).DefaultIfEmpty(new IndividualSelect { RootValue = 0, RootText = T._("Select list") }).ToList();
